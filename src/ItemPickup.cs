@@ -51,7 +51,7 @@ public class ItemPickup : MonoBehaviour
 
         var gm = GameManager.Instance;
         // Pickups only happen while exploring, so stepping onto the item in combat does nothing.
-        if (gm == null || gm.CurrentState != GameState.Explore) return;
+        if (gm == null || gm.CurrentState != GameState.Exploration) return;
 
         if (Player.Instance.GridPosition == GridPosition)
             PickUp();

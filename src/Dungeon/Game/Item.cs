@@ -31,8 +31,8 @@ namespace Dungeon.Game
         public static Item Axe() => new Item("Топор", ItemType.Melee, 8, 8, 0, "Сложно попасть, но больно");
         public static Item Bow() => new Item("Лук", ItemType.Ranged, 6, 4, 0, "Атака с расстояния");
         /// <summary>
-        /// Potion carries no numbers. The 5 HP exists only in its description text, so healing must
-        /// be applied elsewhere.
+        /// Potion carries no numbers. The 5 HP exists only in its description text; the heal is
+        /// applied by Player.UseQuickPotion.
         /// </summary>
         public static Item Potion() => new Item("Зелье HP", ItemType.Potion, 0, 0, 0, "Восстанавливает 5 HP");
         /// <summary>

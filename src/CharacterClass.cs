@@ -1,0 +1,5 @@
+public enum CharacterClass
+{
+    Swordsman,
+    Mage
+}
