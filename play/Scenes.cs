@@ -51,7 +51,7 @@ public static class Scenes
         Btn("ReturnBtn", canvas, "Вернуться в меню");
     }
 
-    static void Dungeon(string next)
+    public static void Dungeon(string next)
     {
         Make("Main Camera").AddComponent<Camera>();
         Make("EventSystem").AddComponent<EventSystem>();
