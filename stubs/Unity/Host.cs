@@ -81,9 +81,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void Wake(GameObject root)
+        internal static void Wake(IEnumerable<GameObject> some)
         {
-            foreach (var g in root.Tree().Where(g => !g.asset && g.activeInHierarchy).ToList())
+            foreach (var g in some.Where(g => !g.asset && g.activeInHierarchy).ToList())
                 foreach (var c in g.components.Where(c => !c.awoken && !c.destroyed).ToList())
                 {
                     c.awoken = true;
@@ -94,7 +94,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.deltaTime = FrameTime * Time.timeScale;
-            foreach (var g in Live()) Wake(g);
+            Wake(objects);
             if (mousePressed)
                 Physics2D.OverlapPoint(mousePosition)?.gameObject.components.ToList().ForEach(c => Call(c, "OnMouseDown"));
             List<Component> live, fresh;
@@ -153,7 +153,7 @@ namespace UnityEngine
             loading = true;
             build();
             loading = false;
-            foreach (var g in Live()) Wake(g);
+            Wake(objects);
             // Первый кадр сцены: Start до первого ввода
             Frame();
         }
@@ -168,7 +168,7 @@ namespace UnityEngine
                 if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
             copy.transform.SetParent(parent, false);
             if (position.HasValue) copy.transform.position = position.Value;
-            if (!loading) Wake(copy);
+            if (!loading) Wake(copy.Tree());
             return (T)map[original];
         }
 

@@ -78,7 +78,7 @@ namespace UnityEngine
                 return rect;
             }
             var c = Attach((Component)Activator.CreateInstance(type));
-            if (!Host.loading) Host.Wake(this);
+            if (!Host.loading) Host.Wake(new[] { this });
             return c;
         }
 
