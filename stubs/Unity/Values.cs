@@ -27,7 +27,6 @@ namespace UnityEngine
     public record struct Vector2Int(int x, int y)
     {
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
-        public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
         public override string ToString() => $"({x}, {y})";
     }
 

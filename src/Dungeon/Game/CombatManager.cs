@@ -21,14 +21,12 @@ namespace Dungeon.Game
             Instance = this;
         }
 
-        static int Dist(Vector2Int a, Vector2Int b) => Mathf.Abs(a.x - b.x) + Mathf.Abs(a.y - b.y);
-
         // В бой вступают живые враги в радиусе от точки срабатывания
         public void StartCombat(Vector2Int triggerPos, int radius)
         {
             fighters.Clear();
             foreach (var e in FindObjectsByType<Enemy>())
-                if (!e.IsDead && Dist(e.GridPosition, triggerPos) <= radius)
+                if (!e.IsDead && GridManager.Distance(e.GridPosition, triggerPos) <= radius)
                     fighters.Add(e);
             StartPlayerTurn();
         }
@@ -58,7 +56,7 @@ namespace Dungeon.Game
             if (SelectedAction != CombatAction.Attack || p.CurrentAP < 1) return;
 
             var target = fighters.Find(e => !e.IsDead && e.GridPosition == pos);
-            if (target == null || Dist(p.GridPosition, pos) > p.AttackRange) return;
+            if (target == null || GridManager.Distance(p.GridPosition, pos) > p.AttackRange) return;
 
             // Оружие из слота ближнего боя, иначе — статы класса
             var w = p.MeleeSlot;
@@ -100,12 +98,12 @@ namespace Dungeon.Game
                 var steps = GridManager.Instance.FindPath(e.GridPosition, p.GridPosition);
                 // Последний шаг пути — клетка игрока, на неё не встаём
                 for (int i = 0; i < e.Data.combatMoveRange && i < steps.Count - 1
-                     && Dist(e.GridPosition, p.GridPosition) > e.Data.attackRange; i++)
+                     && GridManager.Distance(e.GridPosition, p.GridPosition) > e.Data.attackRange; i++)
                 {
                     yield return new WaitForSeconds(0.15f);
                     e.SetPosition(steps[i]);
                 }
-                if (Dist(e.GridPosition, p.GridPosition) > e.Data.attackRange) continue;
+                if (GridManager.Distance(e.GridPosition, p.GridPosition) > e.Data.attackRange) continue;
 
                 int armor = 10;
                 foreach (var r in p.RingSlots)

@@ -29,8 +29,7 @@ namespace Dungeon.Game
         public void SetPosition(Vector2Int pos)
         {
             GridPosition = pos;
-            float s = GridManager.Instance.TileSize;
-            transform.position = new Vector3(pos.x * s, pos.y * s, transform.position.z);
+            transform.position = GridManager.Instance.ToWorld(pos, transform.position.z);
         }
 
         public void TakeDamage(int amount)
@@ -47,8 +46,7 @@ namespace Dungeon.Game
             var player = Player.Instance;
             if (IsDead || gm == null || player == null || gm.CurrentState != GameState.Exploration) return;
 
-            var d = player.GridPosition - GridPosition;
-            if (Mathf.Abs(d.x) + Mathf.Abs(d.y) <= Data.detectionRadius)
+            if (GridManager.Distance(player.GridPosition, GridPosition) <= Data.detectionRadius)
             {
                 gm.EnterCombat(GridPosition);
                 return;

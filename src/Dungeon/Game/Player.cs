@@ -95,8 +95,7 @@ namespace Dungeon.Game
         private void SetPosition(Vector2Int pos)
         {
             GridPosition = pos;
-            float s = GridManager.Instance.TileSize;
-            transform.position = new Vector3(pos.x * s, pos.y * s, transform.position.z);
+            transform.position = GridManager.Instance.ToWorld(pos, transform.position.z);
         }
 
         public void TakeDamage(int amount)

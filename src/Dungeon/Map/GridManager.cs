@@ -14,6 +14,12 @@ namespace Dungeon.Map
         [SerializeField] private float tileSize = 1f;
         public float TileSize => tileSize;
 
+        // Центр клетки в мире (z — глубина объекта)
+        public Vector3 ToWorld(Vector2Int pos, float z) => new Vector3(pos.x * tileSize, pos.y * tileSize, z);
+
+        // Расстояние по клеткам: |dx| + |dy|
+        public static int Distance(Vector2Int a, Vector2Int b) => Mathf.Abs(a.x - b.x) + Mathf.Abs(a.y - b.y);
+
         private Tile[,] tiles = new Tile[0, 0];   // [x, y]
 
         private static readonly Vector2Int[] Dirs =
