@@ -76,7 +76,8 @@ public class LevelLoader : MonoBehaviour
         // A missing prefab still gives a working Player on a bare GameObject, just without
         // visuals.
         GameObject go = prefab != null ? Instantiate(prefab) : new GameObject("Player");
-        var player = go.GetComponent<Player>() ?? go.AddComponent<Player>();
+        var player = go.GetComponent<Player>();
+        if (player == null) player = go.AddComponent<Player>();
 
         if (GameSession.Instance != null)
             ApplyClass(player, GameSession.Instance.SelectedClass);
@@ -113,7 +114,8 @@ public class LevelLoader : MonoBehaviour
             GameObject go = prefab != null ? Instantiate(prefab) : new GameObject("Enemy_" + e.type);
 
             go.name = $"{e.type}_{e.spawnX}_{e.spawnY}";
-            var enemy = go.GetComponent<Enemy>() ?? go.AddComponent<Enemy>();
+            var enemy = go.GetComponent<Enemy>();
+            if (enemy == null) enemy = go.AddComponent<Enemy>();
 
             // JSON data goes in before Initialize places the enemy on the grid.
             enemy.ApplyData(e);
@@ -145,7 +147,8 @@ public class LevelLoader : MonoBehaviour
         // Needed for the fallback GameObject, which Instantiate did not place.
         go.transform.position = worldPos;
 
-        var hatch = go.GetComponent<HatchTransition>() ?? go.AddComponent<HatchTransition>();
+        var hatch = go.GetComponent<HatchTransition>();
+        if (hatch == null) hatch = go.AddComponent<HatchTransition>();
         hatch.SetNextScene(nextDungeonScene);
     }
 

@@ -116,7 +116,8 @@ public class UISlot : MonoBehaviour,
         img.raycastTarget = false;
 
         // Полупрозрачность исходного слота
-        var cg = gameObject.GetComponent<CanvasGroup>() ?? gameObject.AddComponent<CanvasGroup>();
+        var cg = gameObject.GetComponent<CanvasGroup>();
+        if (cg == null) cg = gameObject.AddComponent<CanvasGroup>();
         cg.alpha = 0.4f;
         // The source slot stops blocking raycasts during the drag, so dropping back on itself
         // finds no target.
