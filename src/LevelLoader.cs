@@ -55,11 +55,11 @@ public class LevelLoader : MonoBehaviour
         // throws IndexOutOfRange.
         int h = data.map.Length;
         int w = h > 0 ? data.map[0].row.Length : 0;
-        var mapFloat = new int[h, w];
+        var map = new int[h, w];
         for (int y = 0; y < h; y++)
             for (int x = 0; x < w; x++)
-                mapFloat[y, x] = data.map[y].row[x];
-        GridManager.Instance.LoadLevel(mapFloat);
+                map[y, x] = data.map[y].row[x];
+        GridManager.Instance.LoadLevel(map);
     }
 
     void SpawnPlayer(LevelJson data)
