@@ -32,9 +32,9 @@ public class HatchTransition : MonoBehaviour
     {
         if (Player.Instance == null) return;
         // Needs GridManager.Instance to be present, or a click throws.
-        float tile = GridManager.Instance.TileSize;
+        float tileSize = GridManager.Instance.TileSize;
         // Только когда рядом: расстояние не больше полутора клеток
-        if (Vector3.Distance(Player.Instance.transform.position, transform.position) > tile * 1.5f)
+        if (Vector3.Distance(Player.Instance.transform.position, transform.position) > tileSize * 1.5f)
             return;
         if (descendPanel) descendPanel.SetActive(true);
     }
