@@ -144,7 +144,7 @@ public class CombatUI : MonoBehaviour
         }
     }
 
-    void RefreshSlot(GameObject go, Dungeon.Game.Item item)
+    void RefreshSlot(GameObject go, Item item)
     {
         if (go == null) return;
         var img = go.GetComponent<Image>();
